@@ -69,7 +69,6 @@ public static class PhotonNetwork
 {
     public static PhotonPlayer player = new PhotonPlayer();
     public static Room room;
-    static List<GameObject> instantiated = new List<GameObject>();
 
     public static string playerName { get => player.NickName; set => player.NickName = value; }
     public static PhotonPlayer[] playerList => room?.players.ToArray() ?? new PhotonPlayer[0];
@@ -81,7 +80,6 @@ public static class PhotonNetwork
         PhotonView view = go.GetComponent<PhotonView>();
         view.isMine = true;
         view.instantiationData = data;
-        instantiated.Add(go);
         go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo());
         return go;
     }
@@ -101,8 +99,7 @@ public static class PhotonNetwork
     {
         room.Leave(player);
         room = null;
-        instantiated.ForEach(UnityEngine.Object.Destroy);
-        instantiated.Clear();
+        foreach (GameObject go in Engine.objects.Where(g => g.GetComponent<PhotonView>()?.isMine == true).ToList()) UnityEngine.Object.Destroy(go);
         Engine.Broadcast("OnLeftRoom");
         return true;
     }
