@@ -291,7 +291,6 @@ public class MatchingManager_scr : Photon.PunBehaviour
     [PunRPC]
     void SendWinCount(int count,PhotonPlayer sender)
     {
-        int playernum = GameMode * 2 + 2;
         for (int i = 0; i < _plist.Count; i++)
         {
             if(_plist[i] == sender)

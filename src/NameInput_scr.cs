@@ -11,14 +11,11 @@ public class NameInput_scr : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        string d_name = string.Empty;
-
         InputField inputfield = GetComponent<InputField>();
 
         if(inputfield != null && PlayerPrefs.HasKey(pname_prefs))
         {
-            d_name = PlayerPrefs.GetString(pname_prefs);
-            inputfield.text = d_name;
+            inputfield.text = PlayerPrefs.GetString(pname_prefs);
         }
     }
 
@@ -27,7 +24,7 @@ public class NameInput_scr : MonoBehaviour
     {
         // The Photon name comes from the field's text, but the value stored in prefs is the
         // callback argument.
-        PhotonNetwork.playerName = GetComponent<InputField>().text + string.Empty;
+        PhotonNetwork.playerName = GetComponent<InputField>().text;
         PlayerPrefs.SetString(pname_prefs, value);
     }
 }

@@ -146,8 +146,7 @@ public class SDRain_MatchingConrol : MonoBehaviour
     {
         if (!_controller.isGrounded)
         {
-            float y = d.y;
-            d.y = y - gravity * Time.deltaTime;
+            d.y -= gravity * Time.deltaTime;
         }
         else
         {

@@ -221,8 +221,7 @@ public class SDRain_contol_scr : MonoBehaviour
     {
         if (!_controller.isGrounded)
         {
-            float y = d.y;
-            d.y = y - gravity * Time.deltaTime;
+            d.y -= gravity * Time.deltaTime;
         }
     }
     void rot_control()
@@ -251,7 +250,7 @@ public class SDRain_contol_scr : MonoBehaviour
             d = Vector3.zero;
             _animator.SetFloat("Speed", 0);
             myPV.RPC("ChangeAnim", PhotonTargets.All, "Attack");
-            balldirection = (Cursor.position+new Vector3(0f,-0f,0f)) - burner_end.transform.position;
+            balldirection = Cursor.position - burner_end.transform.position;
             myPV.RPC("ChangeAnimBurner",PhotonTargets.All, "burner_shot");
             StartCoroutine(_ballattack(0.3f, 0.7f));
         }
@@ -326,7 +325,7 @@ public class SDRain_contol_scr : MonoBehaviour
         {
             Destroy(Frasco);
         }
-        Frasco = Instantiate(Frasco_prefab, Handpos, Handrot) as GameObject;
+        Frasco = Instantiate(Frasco_prefab, Handpos, Handrot);
         Frasco.transform.parent = Hand.transform;
         Frasco.transform.rotation = Hand.transform.rotation * Quaternion.Euler(0, 0, 270);
         Frasco.GetComponent<Frasco_scr>().team = team;
