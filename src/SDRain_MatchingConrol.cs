@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class SDRain_MatchingConrol : MonoBehaviour
 {
-    Vector3 d = new Vector3(0, 0, 0);
+    Vector3 d = Vector3.zero;
 
     //photon
     public PhotonView myPV;
@@ -55,7 +55,7 @@ public class SDRain_MatchingConrol : MonoBehaviour
         // Guards against duplicate labels, because SetPlayerUI is resent every time someone joins.
         if(_PlayerUI == null)
         {
-            _PlayerUI = Instantiate(PlayerUI, this.transform.position, Quaternion.Euler(0, 0, 0));
+            _PlayerUI = Instantiate(PlayerUI, this.transform.position, Quaternion.identity);
             _PlayerUI.GetComponent<Player_UI_scr>().target = this.transform;
             _PlayerUI.GetComponent<Player_UI_scr>()._name = PlayerName;
         }

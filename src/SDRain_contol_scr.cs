@@ -10,7 +10,7 @@ using UnityEngine.UI;
 /// </summary>
 public class SDRain_contol_scr : MonoBehaviour
 {
-    Vector3 d = new Vector3(0, 0, 0);
+    Vector3 d = Vector3.zero;
 
     //photon
     public PhotonView myPV;
