@@ -1,4 +1,4 @@
-// One test a job (shared/DESIGN.md), then the rules they rest on; through the scripts as the example joins them.
+// What the game does, then the rules it rests on; through the scripts as the example joins them.
 using System;
 using System.IO;
 using System.Linq;
